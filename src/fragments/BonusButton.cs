@@ -30,7 +30,7 @@ namespace lanraro.scripts.fragments
 
             // Store info may arrive after _Ready, so the button is refreshed again whenever the
             // store emits ButtonsInfoReady.
-            mm.Store.Connect(nameof(mm.Store.ButtonsInfoReady), this, nameof(SetButtonsInfo),
+            mm.Store.Connect(nameof(logic.storefactory.Store.ButtonsInfoReady), this, nameof(SetButtonsInfo),
                 new Godot.Collections.Array {mm});
         }
 

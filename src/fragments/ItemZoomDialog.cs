@@ -11,7 +11,7 @@ namespace lanraro.scripts.fragments
     /// Popup showing a larger instance of a zoomable item centred in the dialog; expects an
     /// InventoryDirector as its parent.
     /// </summary>
-    public abstract class ItemZoomDialog : WindowDialog
+    public class ItemZoomDialog : WindowDialog
     {
         private AudioStreamSample _unselectSound;
         

@@ -27,7 +27,7 @@ namespace lanraro.scripts.fragments
             itemLock = GetNode<Sprite>("Lock");
         }
 
-        public void SetInfo(int levelNr, Level levelState, CenterContainer parent)
+        public void SetInfo(int levelNr, Level levelState, Control parent)
         {
             itemLevelNr.Text = levelNr.ToString();
             var formattedLevelNr = levelNr.ToString();

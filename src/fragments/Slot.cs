@@ -14,7 +14,7 @@ namespace lanraro.scripts.fragments
     /// <summary>
     /// Represents an inventory slot. Any item can be inserted.
     /// </summary>
-    public abstract class Slot : Button, IPersist
+    public class Slot : Button, IPersist
     {
         public ItemBase Item { get; set; }
 

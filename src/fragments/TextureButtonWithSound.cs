@@ -7,7 +7,7 @@ namespace lanraro.scripts.fragments
     /// <summary>
     /// Texture button variant that plays the same shared click sound when pressed.
     /// </summary>
-    public abstract class TextureButtonWithSound : TextureButton
+    public class TextureButtonWithSound : TextureButton
     {
         private AudioStreamSample buttonClickSound;
 

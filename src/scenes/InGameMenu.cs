@@ -77,7 +77,7 @@ namespace lanraro.scripts.scenes
 		/// The bonus flag comes from the bind array on each nav button.
 		/// </summary>
 		private void LoadMainMenu(bool initialPageBonus = false) => GetNode<Preloader>("/root/Preloader")
-			.LoadScene(C.PlatformInfo.MainMenuPath, GetParent<LevelManager>(), initialPageBonus: initialPageBonus);
+			.LoadScene(C.PlatformInfo.MainMenuPath, GetParent<LevelManager>(), navToBonus: initialPageBonus);
 
 		private static void SetInitialPressedState(string key, Button button)
 		{

@@ -8,7 +8,7 @@ namespace lanraro.scripts.logic.mediators {
     using types.item;
     using types.navigation;
 
-    public abstract class InventoryDirector : Node {
+    public class InventoryDirector : Node {
         public Slot ActiveSlot { get; set; }
         
         public Slot PreviousSlot { get; set; }

@@ -6,7 +6,7 @@ namespace lanraro.scripts.logic.mediators {
     using puzzle;
     using types.navigation;
 
-    public abstract class NavigationDirector : Node, IPersist {
+    public class NavigationDirector : Node, IPersist {
         public InventoryDirector InventoryDirector { get; set; }
 
         public Stack<string> NavigationHistory { get; set; }
@@ -36,7 +36,7 @@ namespace lanraro.scripts.logic.mediators {
         }
 
         public void OnBackButtonInput(InputEvent e) {
-            if (e.IsScreenTouched() && NavigationHistory.Count > 1) {
+            if (C.IsScreenTouched(e) && NavigationHistory.Count > 1) {
                 ShowPreviousView();
             }
             
@@ -49,7 +49,7 @@ namespace lanraro.scripts.logic.mediators {
         }
 
         public void OnClickAreaInput(InputEvent @event, ClickAreaBase area) {
-            if (@event.IsScreenTouched()) {
+            if (C.IsScreenTouched(@event)) {
                 switch (area) {
                     case NavigateArea navTo:
                         ShowNextView(navTo);

@@ -75,7 +75,7 @@ namespace lanraro.scripts.logic.storefactory {
             }
 
             var result = _payment.QueryPurchases(PurchaseType.InApp);
-            if (result.Status == (int)GooglePlayBilling.BillingResponseCode.Ok) {
+            if (result.Status == (int)BillingResponseCode.Ok) {
                 ProcessPurchases(result.Purchases);
                 
                 //For Ads initialization
@@ -137,6 +137,8 @@ namespace lanraro.scripts.logic.storefactory {
         }
         
         public override void RestorePurchases() {
+            var result = _payment.QueryPurchases(PurchaseType.InApp);
+            if (result.Status == (int)BillingResponseCode.Ok) ProcessPurchases(result.Purchases);
         }
     }
 }

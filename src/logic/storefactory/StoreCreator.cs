@@ -7,7 +7,7 @@ namespace lanraro.scripts.logic.storefactory {
                 case StoreName.Google:
                     return new GoogleStore();
                 case StoreName.Apple:
-                    return new DefaultStore();
+                    return new AppleStore();
             }
 
             return new DefaultStore();
