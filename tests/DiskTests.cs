@@ -1,20 +1,11 @@
-using System;
 using Godot;
 using lanraro.scripts.autoload;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace lanraro.Tests
 {
-    public class DiskTests : IDisposable
+    public class DiskTests : GameTest
     {
-        private readonly string _userDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lanraro-tests-" + Guid.NewGuid());
-
-        public DiskTests() => Environment.SetEnvironmentVariable("GODOT_USER_DIR", _userDir);
-
-        public void Dispose() => System.IO.Directory.Delete(_userDir, true);
-
         private static void StartDisk() => new SceneTree().Root.AddChild(new Disk());
 
         [Fact]
@@ -24,7 +15,7 @@ namespace lanraro.Tests
             Assert.Equal(true, Disk.Retrieve(C.AudioSection, C.MusicKey));
             Disk.Save(C.AudioSection, C.MusicKey, false);
             Disk.Save(C.GameSection, C.UserSelectedLocale, "fr");
-            Assert.DoesNotContain("fr", System.IO.File.ReadAllText(System.IO.Path.Combine(_userDir, "settings.cfg")));
+            Assert.DoesNotContain("fr", System.IO.File.ReadAllText(System.IO.Path.Combine(UserDir, "settings.cfg")));
 
             StartDisk();
             Assert.Equal(false, Disk.Retrieve(C.AudioSection, C.MusicKey));

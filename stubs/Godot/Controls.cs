@@ -329,6 +329,7 @@ namespace Godot
         public AudioStream Stream { get; set; }
         public float VolumeDb { get; set; }
         public string Bus { get; set; } = "Master";
+        public bool Playing { get; private set; }
 
         /// <summary>
         /// Prints what plays on which bus, and that the bus is muted when it is.
@@ -336,6 +337,7 @@ namespace Godot
         public void Play(float fromPosition = 0)
         {
             if (Stream == null) return;
+            Playing = true;
             var muted = AudioServer.IsBusMute(AudioServer.GetBusIndex(Bus)) ? " (muted)" : "";
             GD.Print($"[sound] {System.IO.Path.GetFileName(Stream.ResourcePath)} on {Bus}{muted}");
         }

@@ -1,0 +1,114 @@
+// The runner's console: in place of the screen and the touch screen it reads commands, one a line,
+// from standard input, and prints what happened after each.
+using System;
+using System.Linq;
+using Godot;
+
+namespace lanraro.Host
+{
+    public static class Program
+    {
+        private const string Help = "commands: tap PATH | select PATH N | drag PATH DY | show | quit";
+        private static Node _shownScene;
+
+        public static void Main()
+        {
+            var tree = Boot.Start();
+            Settle(tree);
+            string line;
+            while (!tree.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0 || words[0].StartsWith("#")) continue;
+                Console.WriteLine("> " + string.Join(" ", words));
+                switch (words[0])
+                {
+                    case "tap" when words.Length == 2:
+                        Touch(tree, words[1], c =>
+                        {
+                            c.ReceiveGuiInput(new InputEventScreenTouch {Pressed = true});
+                            if (!tree.Paused && Godot.Object.IsInstanceValid(c))
+                                c.ReceiveGuiInput(new InputEventScreenTouch {Pressed = false});
+                        });
+                        break;
+                    case "select" when words.Length == 3 && int.TryParse(words[2], out var index):
+                        Touch(tree, words[1], c =>
+                        {
+                            if (!(c is ItemList list) || index < 0 || index >= list.GetItemCount())
+                            {
+                                Console.WriteLine($"refused: {words[1]} has no item {index}");
+                                return;
+                            }
+
+                            list.Select(index);
+                            list.EmitSignal("item_selected", index);
+                        });
+                        break;
+                    case "drag" when words.Length == 3 && float.TryParse(words[2], out var dy):
+                        Touch(tree, words[1], c => c.ReceiveGuiInput(new InputEventScreenDrag {Relative = new Vector2(0, dy)}));
+                        break;
+                    case "show":
+                        Show(tree);
+                        break;
+                    case "quit":
+                        tree.NotifyQuitRequest();
+                        break;
+                    default:
+                        Console.WriteLine(Help);
+                        break;
+                }
+
+                Settle(tree);
+            }
+
+            if (tree.QuitRequested) return;
+            tree.NotifyQuitRequest();
+            Settle(tree);
+        }
+
+        private static void Settle(SceneTree tree)
+        {
+            Boot.RunFrames(tree);
+            if (tree.CurrentScene == _shownScene) return;
+            _shownScene = tree.CurrentScene;
+            Console.WriteLine($"[scene] {_shownScene?.Filename} ({_shownScene?.Name})");
+        }
+
+        /// <summary>
+        /// A path is absolute, or relative to the current scene. Refused where no finger could touch.
+        /// </summary>
+        private static void Touch(SceneTree tree, string path, Action<Control> act)
+        {
+            var node = path.StartsWith("/") ? tree.Root.GetNodeOrNull(path) : tree.CurrentScene?.GetNodeOrNull(path);
+            if (!(node is Control control)) Console.WriteLine($"refused: no control at {path}");
+            else if (tree.Paused) Console.WriteLine("refused: the tree is paused");
+            else if (!control.IsVisibleInTree()) Console.WriteLine($"refused: {path} is not visible");
+            else act(control);
+        }
+
+        private static void Show(SceneTree tree)
+        {
+            var scene = tree.CurrentScene;
+            if (scene != null) ShowVisible(scene, n => scene.GetPathTo(n));
+            foreach (Node other in tree.Root.GetChildren())
+                if (other != scene)
+                    ShowVisible(other, n => n.GetPath());
+        }
+
+        private static void ShowVisible(Node node, Func<Node, string> path)
+        {
+            if (node is CanvasItem item && !item.IsVisibleInTree()) return;
+            if (node is CanvasItem) Console.WriteLine($"  {path(node)}  {Describe(node)}");
+            foreach (Node child in node.GetChildren()) ShowVisible(child, path);
+        }
+
+        private static string Describe(Node node)
+        {
+            var text = node is Button button ? button.Text : node is Label label ? label.Text : null;
+            var description = node.GetType().Name + (string.IsNullOrEmpty(text) ? "" : $" \"{TranslationServer.Translate(text)}\"");
+            if (node is BaseButton b)
+                description += (b.Pressed ? " [pressed]" : "") + (b.Disabled ? " [disabled]" : "");
+            return description;
+        }
+    }
+}
