@@ -24,28 +24,13 @@ namespace lanraro.Host
                 switch (words[0])
                 {
                     case "tap" when words.Length == 2:
-                        Touch(tree, words[1], c =>
-                        {
-                            c.ReceiveGuiInput(new InputEventScreenTouch {Pressed = true});
-                            if (!tree.Paused && Godot.Object.IsInstanceValid(c))
-                                c.ReceiveGuiInput(new InputEventScreenTouch {Pressed = false});
-                        });
+                        Print(Tap(tree, words[1]));
                         break;
                     case "select" when words.Length == 3 && int.TryParse(words[2], out var index):
-                        Touch(tree, words[1], c =>
-                        {
-                            if (!(c is ItemList list) || index < 0 || index >= list.GetItemCount())
-                            {
-                                Console.WriteLine($"refused: {words[1]} has no item {index}");
-                                return;
-                            }
-
-                            list.Select(index);
-                            list.EmitSignal("item_selected", index);
-                        });
+                        Print(Select(tree, words[1], index));
                         break;
                     case "drag" when words.Length == 3 && float.TryParse(words[2], out var dy):
-                        Touch(tree, words[1], c => c.ReceiveGuiInput(new InputEventScreenDrag {Relative = new Vector2(0, dy)}));
+                        Print(Drag(tree, words[1], dy));
                         break;
                     case "show":
                         Show(tree);
@@ -74,16 +59,46 @@ namespace lanraro.Host
             Console.WriteLine($"[scene] {_shownScene?.Filename} ({_shownScene?.Name})");
         }
 
+        private static void Print(string refusal)
+        {
+            if (refusal != null) Console.WriteLine("refused: " + refusal);
+        }
+
         /// <summary>
-        /// A path is absolute, or relative to the current scene. Refused where no finger could touch.
+        /// A touch pressed then released on the control at path. Each input returns null when
+        /// delivered, or why no finger could do it.
         /// </summary>
-        private static void Touch(SceneTree tree, string path, Action<Control> act)
+        public static string Tap(SceneTree tree, string path) => Touch(tree, path, control =>
+        {
+            control.ReceiveGuiInput(new InputEventScreenTouch {Pressed = true});
+            if (!tree.Paused && Godot.Object.IsInstanceValid(control))
+                control.ReceiveGuiInput(new InputEventScreenTouch {Pressed = false});
+            return null;
+        });
+
+        public static string Select(SceneTree tree, string path, int index) => Touch(tree, path, control =>
+        {
+            if (!(control is ItemList list) || index < 0 || index >= list.GetItemCount()) return $"{path} has no item {index}";
+            list.Select(index);
+            list.EmitSignal("item_selected", index);
+            return null;
+        });
+
+        public static string Drag(SceneTree tree, string path, float dy) => Touch(tree, path, control =>
+        {
+            control.ReceiveGuiInput(new InputEventScreenDrag {Relative = new Vector2(0, dy)});
+            return null;
+        });
+
+        /// <summary>
+        /// A path is absolute, or relative to the current scene.
+        /// </summary>
+        private static string Touch(SceneTree tree, string path, Func<Control, string> act)
         {
             var node = path.StartsWith("/") ? tree.Root.GetNodeOrNull(path) : tree.CurrentScene?.GetNodeOrNull(path);
-            if (!(node is Control control)) Console.WriteLine($"refused: no control at {path}");
-            else if (tree.Paused) Console.WriteLine("refused: the tree is paused");
-            else if (!control.IsVisibleInTree()) Console.WriteLine($"refused: {path} is not visible");
-            else act(control);
+            if (!(node is Control control)) return $"no control at {path}";
+            if (tree.Paused) return "the tree is paused";
+            return control.IsVisibleInTree() ? act(control) : $"{path} is not visible";
         }
 
         private static void Show(SceneTree tree)
