@@ -54,7 +54,7 @@ namespace lanraro.Host
             return node;
         }
 
-        private static T Hidden<T>(T item) where T : CanvasItem => item.With(i => i.Visible = false);
+        public static T Hidden<T>(T item) where T : CanvasItem => item.With(i => i.Visible = false);
 
         private static T Toggle<T>(T button) where T : BaseButton => button.With(b => b.ToggleMode = true);
 
@@ -122,6 +122,6 @@ namespace lanraro.Host
                 N<Node>("Puzzles"));
         }
 
-        private static Slot Slot(string name) => N<Slot>(name, N<AnimationPlayer>("CollectAnimation"));
+        public static Slot Slot(string name) => N<Slot>(name, N<AnimationPlayer>("CollectAnimation"));
     }
 }

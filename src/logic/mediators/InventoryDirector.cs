@@ -44,7 +44,8 @@ namespace lanraro.scripts.logic.mediators {
                 }
             }
 
-            if (!(item is ZoomableItem)) {
+            // A selection ends once the item left its slot, or after a failed use on an area.
+            if (!(item is ZoomableItem) && (ActiveSlot?.Item != item || area != null && useSuccess != true)) {
                 StateInventory.ChangeState(this, InventoryIdle.GetInstance);
             }
         }
