@@ -32,16 +32,16 @@ namespace lanraro.Tests
             Console.SetError(Output);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Console.SetOut(_out);
             Console.SetError(_error);
             System.IO.Directory.Delete(UserDir, true);
         }
 
-        protected SceneTree Start()
+        protected SceneTree Start(GodotGooglePlayBilling billing = null)
         {
-            Tree = Boot.Start();
+            Tree = Boot.Start(billing);
             Boot.RunFrames(Tree);
             return Tree;
         }

@@ -18,7 +18,8 @@ namespace lanraro.Host
         public static readonly Dictionary<string, (string Title, string Price)> Products =
             new Dictionary<string, (string Title, string Price)> {["remove_ads"] = ("Remove Ads (Puzzle Game)", "$1.99")};
 
-        public static SceneTree Start()
+        /// <param name="billing">The billing stand-in to use (a test's, with products it marked owned), or a new one.</param>
+        public static SceneTree Start(GodotGooglePlayBilling billing = null)
         {
             var tree = new SceneTree();
             AudioServer.SetBusCount(1);
@@ -30,7 +31,7 @@ namespace lanraro.Host
 
             LoadTranslations();
             Engine.RegisterSingleton("AdMob", new AdMob());
-            Engine.RegisterSingleton("GodotGooglePlayBilling", new GodotGooglePlayBilling(Products));
+            Engine.RegisterSingleton("GodotGooglePlayBilling", billing ?? new GodotGooglePlayBilling(Products));
 
             var root = tree.Root;
             root.AddChild(new C {Name = "C"});
