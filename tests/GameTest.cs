@@ -37,6 +37,7 @@ namespace lanraro.Tests
             Console.SetOut(_out);
             Console.SetError(_error);
             System.IO.Directory.Delete(UserDir, true);
+            Assert.DoesNotContain("Exception:", Output.ToString());
         }
 
         protected SceneTree Start(GodotGooglePlayBilling billing = null)

@@ -31,14 +31,18 @@ namespace lanraro.Tests
             {
                 View<Node2D>("Room", Area("Door", "Key"), Area("Gate", "Wheel"), Area("Well", "Rope")),
                 Hidden(View<Node2D>("Opened")),
-                View<Node2D>("Hall", N<Node2D>("Inner", Area("Chest", "Key", Regular("Coin")).With(a =>
+                View<Node2D>("Hall", N<NavigateArea>("ToShelf").With(a => { a.AddBackButton = true; a.Views.Add("Shelf"); }))
+            }, () => new Node[]
+            {
+                Hidden(View<Node2D>("Shelf", N<Node2D>("Inner", Area("Chest", "Key", Regular("Coin")).With(a =>
                 {
                     a.SuperViewToRemove = "Shelf";
                     a.FirstViewRemovalAreas.Add(Nd + "Main/Room/Door");
                     a.PreconditionPuzzle = "/root/Level/Puzzles/Safe";
-                })), N<NavigateArea>("ToShelf").With(a => { a.AddBackButton = true; a.Views.Add("Shelf"); }))
-            }, () => new Node[] {Hidden(View<Node2D>("Shelf"))},
-                () => new Node[] {N<lanraro.scripts.puzzle.NumPadPuzzle>("Safe").With(p => p.PreConditions = 2)}, 5);
+                    a.Views[0] = "ShelfOpen";
+                })), Hidden(View<Node2D>("ShelfOpen"))))
+            },
+                () => new Node[] {Safe(2)}, 5);
             foreach (var item in items) Inv.AddItem(item);
         }
 
@@ -136,13 +140,11 @@ namespace lanraro.Tests
         {
             EnterWith(Regular("Key"));
             Tap("NavigationDirector/Main/Hall/ToShelf");
-            Tap("NavigationDirector/BackButton");
-            Tap("NavigationDirector/Main/Hall/ToShelf");
-            Node<CanvasItem>("NavigationDirector/Main").Show();
             Tap("InventoryDirector/Slot1");
-            Tap("NavigationDirector/Main/Hall/Inner/Chest");
+            Tap("NavigationDirector/Shelf/Inner/Chest");
 
-            Assert.True(Node<UsageArea>("NavigationDirector/Main/Hall/Inner/Chest").IsItemUsed);
+            Assert.True(Node<UsageArea>("NavigationDirector/Shelf/Inner/Chest").IsItemUsed);
+            Assert.True(Node<CanvasItem>("NavigationDirector/Shelf/ShelfOpen").Visible);
             Assert.True(Slot(1).IsFree());
             Assert.Equal("res://scenes/items/Coin.tscn", Slot(2).Item.Scene.ResourcePath);
             Assert.DoesNotContain(Nd + "Shelf", Nav.NavigationHistory);

@@ -6,6 +6,7 @@ using lanraro.scripts.fragments;
 using lanraro.scripts.logic;
 using lanraro.scripts.logic.mediators;
 using lanraro.scripts.logic.types.item;
+using lanraro.scripts.puzzle;
 using static lanraro.Host.Scenes;
 
 namespace lanraro.Tests
@@ -31,6 +32,18 @@ namespace lanraro.Tests
         }
 
         protected static RegularItem Regular(string name) => new RegularItem {Scene = Scene(name)};
+
+        /// <summary>
+        /// A NumPad puzzle "Safe" (code 1234), hidden until revealed.
+        /// </summary>
+        protected static NumPadPuzzle Safe(int preConditions = 0) => Hidden(N<NumPadPuzzle>("Safe",
+            Enumerable.Range(0, 10).Select(i => (Node) N<Button>("Nr" + i)).Concat(new Node[]
+                {N<Label>("Code"), N<ColorRect>("ColorRect"), N<Button>("Cancel"), N<Button>("Clear"), N<Button>("Enter")}).ToArray())
+            .With(p =>
+            {
+                p.CorrectSolution = "1234";
+                p.PreConditions = preConditions;
+            }));
 
         protected static T View<T>(string name, params Node[] children) where T : CanvasItem, new() => N<T>(name, children);
 

@@ -15,7 +15,9 @@ namespace lanraro.Tests
 
         private string Exit() => PrintedBy(() =>
         {
-            Node<CanvasItem>("NavigationDirector/Main/MainDoorOpen").Show();
+            Tap(KeyArea);
+            Tap("InventoryDirector/Slot1");
+            Tap("NavigationDirector/Main/MainDoorClosed/Door");
             Tap(ExitLevel);
         });
 

@@ -33,7 +33,7 @@ namespace lanraro.Tests
         };
 
         private void EnterRoom() => Enter(Views, () => new Node[] {Hidden(View<PersistableNode2D>("Shelf"))},
-            () => new Node[] {N<NumPadPuzzle>("Safe").With(p => p.PreConditions = 1)});
+            () => new Node[] {Safe(1)});
 
         [Fact]
         public void ANavigateAreaWithABackButtonPushesItsViewAndBackPopsIt()

@@ -44,9 +44,7 @@ namespace lanraro.Tests
                 Hidden(N<Sprite>("Mark")))).ToArray()).With(p => p.Set("UsableTool", Scene("Drill")))
         }, null, () => new Node[]
         {
-            Hidden(N<NumPadPuzzle>("Safe", Enumerable.Range(0, 10).Select(i => (Node) N<Button>("Nr" + i)).Concat(new Node[]
-                {N<Label>("Code"), N<ColorRect>("ColorRect"), N<Button>("Cancel"), N<Button>("Clear"), N<Button>("Enter")}).ToArray())
-                .With(p => p.CorrectSolution = "1234")),
+            Safe(),
             Hidden(N<LaptopCodePuzzle>("Laptop", N<ColorRect>("Cancel"), N<HBoxContainer>("Container", Row("Letter", 2))).With(p =>
             {
                 p.Set("SwitchCount", 2);
