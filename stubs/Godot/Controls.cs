@@ -17,7 +17,6 @@ namespace Godot
             {
                 if (_visible == value) return;
                 _visible = value;
-                EmitSignal("visibility_changed");
                 VisibilityChanged();
             }
         }
@@ -131,7 +130,6 @@ namespace Godot
 
     public class TextureButton : BaseButton
     {
-        public Texture TextureNormal { get; set; }
     }
 
     public class CheckBox : Button
@@ -248,15 +246,11 @@ namespace Godot
 
         public void SetItemIcon(int idx, Texture icon) => _items[idx].Icon = icon;
 
-        public Texture GetItemIcon(int idx) => _items[idx].Icon;
-
         public void Select(int idx, bool single = true)
         {
             if (single) _items.ForEach(i => i.Selected = false);
             if (_items[idx].Selectable) _items[idx].Selected = true;
         }
-
-        public bool IsSelected(int idx) => _items[idx].Selected;
 
         public int[] GetSelectedItems() =>
             Enumerable.Range(0, _items.Count).Where(i => _items[i].Selected).ToArray();
@@ -279,7 +273,6 @@ namespace Godot
 
         public void Popup_(Rect2? bounds = null)
         {
-            EmitSignal("about_to_show");
             Show();
         }
 

@@ -23,8 +23,6 @@ namespace Godot
             lock (Output) Console.Error.WriteLine("ERROR: " + string.Concat(what));
         }
 
-        public static Resource Load(string path) => ResourceLoader.Load(path);
-
         public static T Load<T>(string path) where T : class => ResourceLoader.Load<T>(path);
 
         public static Object InstanceFromId(ulong instanceId) => Object.FromId(instanceId);
@@ -81,8 +79,6 @@ namespace Godot
             _thread.Start();
             return Error.Ok;
         }
-
-        public bool IsActive() => _thread != null;
 
         public object WaitToFinish()
         {

@@ -199,8 +199,6 @@ namespace Godot
             return @default;
         }
 
-        public bool HasSection(string section) => _values.ContainsKey(section);
-
         public bool HasSectionKey(string section, string key) =>
             _values.TryGetValue(section, out var keys) && keys.ContainsKey(key);
 

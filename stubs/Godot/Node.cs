@@ -29,10 +29,6 @@ namespace Godot
         {
         }
 
-        public virtual void _ExitTree()
-        {
-        }
-
         public virtual void _Ready()
         {
         }
@@ -49,8 +45,6 @@ namespace Godot
         {
             lock (TreeLock) return new Collections.Array(_children);
         }
-
-        public int GetChildCount() => _children.Count;
 
         public Node GetChild(int idx) => _children[idx];
 
@@ -96,7 +90,6 @@ namespace Godot
         {
             _tree = tree;
             Guard(_EnterTree);
-            EmitSignal("tree_entered");
             foreach (var child in _children.ToArray())
                 if (child._tree == null)
                     child.PropagateEnterTree(tree);
@@ -109,14 +102,11 @@ namespace Godot
             if (_readyCalled) return;
             _readyCalled = true;
             Guard(_Ready);
-            EmitSignal("ready");
         }
 
         private void PropagateExitTree()
         {
             foreach (var child in _children.ToArray().Reverse()) child.PropagateExitTree();
-            Guard(_ExitTree);
-            EmitSignal("tree_exiting");
             if (_tree?.CurrentScene == this) _tree.CurrentScene = null;
             _tree = null;
             _readyNotified = false;
@@ -131,8 +121,6 @@ namespace Godot
         }
 
         public void QueueFree() => SceneTree.QueueDelete(this);
-
-        public bool IsQueuedForDeletion() => SceneTree.IsQueued(this);
 
         public void Raise()
         {
@@ -203,8 +191,6 @@ namespace Godot
         // ---- groups ----
 
         public void AddToGroup(string group, bool persistent = false) => _groups.Add(group);
-
-        public bool IsInGroup(string group) => _groups.Contains(group);
 
         internal void CollectGroup(string group, Collections.Array into)
         {
@@ -280,11 +266,6 @@ namespace Godot
             lock (DeleteQueue)
                 if (!DeleteQueue.Contains(node))
                     DeleteQueue.Add(node);
-        }
-
-        internal static bool IsQueued(Node node)
-        {
-            lock (DeleteQueue) return DeleteQueue.Contains(node);
         }
 
         // ---- the engine's part (stand-in only) ----

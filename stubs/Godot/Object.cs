@@ -171,16 +171,6 @@ namespace Godot
             }
         }
 
-        public object Get(string property)
-        {
-            switch (FindMember(property))
-            {
-                case PropertyInfo p: return p.GetValue(this);
-                case FieldInfo f: return f.GetValue(this);
-                default: return _extraProperties.TryGetValue(property, out var v) ? v : null;
-            }
-        }
-
         private MemberInfo FindMember(string name)
         {
             foreach (var candidate in new[] {name, PascalCase(name)})

@@ -196,16 +196,12 @@ namespace Godot
     public class InputEventScreenTouch : InputEvent
     {
         public bool Pressed { get; set; }
-        public int Index { get; set; }
-        public Vector2 Position { get; set; }
 
         public override bool IsPressed() => Pressed;
     }
 
     public class InputEventScreenDrag : InputEvent
     {
-        public int Index { get; set; }
-        public Vector2 Position { get; set; }
         public Vector2 Relative { get; set; }
     }
 }

@@ -68,8 +68,6 @@ namespace Godot
 
         public bool IsEmpty() => _path.Length == 0;
 
-        public bool IsAbsolute() => _path.StartsWith("/");
-
         public override string ToString() => _path;
 
         public override bool Equals(object obj) => obj is NodePath other && other._path == _path;
@@ -88,10 +86,7 @@ namespace Godot
             this.y = y;
         }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float s) => new Vector2(a.x * s, a.y * s);
-        public static Vector2 operator /(Vector2 a, float s) => new Vector2(a.x / s, a.y / s);
         public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
         public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
 
