@@ -40,11 +40,10 @@ namespace lanraro.Tests
             Assert.DoesNotContain("Exception:", Output.ToString());
         }
 
-        protected SceneTree Start(GodotGooglePlayBilling billing = null)
+        protected void Start(GodotGooglePlayBilling billing = null)
         {
             Tree = Boot.Start(billing);
             Boot.RunFrames(Tree);
-            return Tree;
         }
 
         protected void Tap(string path)
