@@ -8,7 +8,7 @@ namespace lanraro.Host
 {
     public static class Program
     {
-        private const string Help = "commands: tap PATH | select PATH N | drag PATH DY | show | quit";
+        private const string Help = "commands: tap PATH | select PATH N | drag PATH DY | close PATH | show | quit";
         private static Node _shownScene;
 
         public static void Main()
@@ -31,6 +31,9 @@ namespace lanraro.Host
                         break;
                     case "drag" when words.Length == 3 && float.TryParse(words[2], out var dy):
                         Print(Drag(tree, words[1], dy));
+                        break;
+                    case "close" when words.Length == 2:
+                        Print(Close(tree, words[1]));
                         break;
                     case "show":
                         Show(tree);
@@ -91,6 +94,16 @@ namespace lanraro.Host
         });
 
         /// <summary>
+        /// The close button in a WindowDialog's corner: hiding the dialog raises popup_hide.
+        /// </summary>
+        public static string Close(SceneTree tree, string path) => Touch(tree, path, control =>
+        {
+            if (!(control is WindowDialog dialog)) return $"no dialog at {path}";
+            dialog.Hide();
+            return null;
+        });
+
+        /// <summary>
         /// A path is absolute, or relative to the current scene.
         /// </summary>
         private static string Touch(SceneTree tree, string path, Func<Control, string> act)
@@ -123,6 +136,10 @@ namespace lanraro.Host
             var description = node.GetType().Name + (string.IsNullOrEmpty(text) ? "" : $" \"{TranslationServer.Translate(text)}\"");
             if (node is BaseButton b)
                 description += (b.Pressed ? " [pressed]" : "") + (b.Disabled ? " [disabled]" : "");
+            // A texture made at run time has no path, so its size stands for it.
+            if (node is Sprite sprite && sprite.Texture != null)
+                description += " " + (sprite.Texture.ResourcePath != "" ? sprite.Texture.ResourcePath
+                    : $"{sprite.Texture.GetSize().x}x{sprite.Texture.GetSize().y}");
             return description;
         }
     }
