@@ -108,8 +108,10 @@ namespace lanraro.Tests
         [Fact]
         public void EveryItemTypeAndTheActiveSlotComeBackAfterASaveAndALoad()
         {
+            var wheel = Part("WheelA", "WheelB");
+            wheel.FriendItems[0].FriendItems.Add(wheel);
             EnterWith(Regular("Key"), new ReusableItem {Scene = Scene("Torch"), LongUsage = true},
-                Part("WheelA", "WheelB"), new CombinableItem {Scene = Scene("Hook"), ItemPairs = new List<ItemPair>
+                wheel, new CombinableItem {Scene = Scene("Hook"), ItemPairs = new List<ItemPair>
                     {new ItemPair {ConnectTo = Scene("Stick"), ResultItem = Regular("Pole")}}},
                 new ZoomableItem {Scene = Scene("Note"), ZoomableScene = Scene("NoteBig")});
             Tap("InventoryDirector/Slot1");

@@ -77,14 +77,14 @@ namespace lanraro.Tests
         }
 
         [Fact]
-        public void AQuitRequestSavesTheLevelWithoutQuitting()
+        public void AQuitRequestSavesTheLevelThenQuits()
         {
             Start();
             Load(C.GetScenePath(1));
             Tap(KeyArea);
             Tree.NotifyQuitRequest();
             Assert.True(Saved(1));
-            Assert.False(Tree.QuitRequested);
+            Assert.True(Tree.QuitRequested);
         }
 
         [Fact]

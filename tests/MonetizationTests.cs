@@ -49,6 +49,16 @@ namespace lanraro.Tests
             Assert.Contains("_on_AdMob_rewarded_ad_closed", shown);
             Assert.Equal(2, shown.Split("[shell_open] " + Link).Length);
 
+            ((AdMob) Engine.GetSingleton("AdMob")).ExpireRewarded();
+            var failed = PrintedBy(() =>
+            {
+                Ads.ShowRewarded(Link);
+                Boot.RunFrames(Tree);
+            });
+            Assert.Contains("[shell_open] " + Link, failed);
+            Assert.Contains("Loading rewarded ad", failed);
+            Assert.True(Ads.RewardedAdLoaded);
+
             Ads.RewardedAdLoaded = false;
             Assert.Contains("[shell_open] " + Link, PrintedBy(() => Ads.ShowRewarded(Link)));
             Ads.AdsActive = false;

@@ -29,6 +29,10 @@ namespace lanraro.Tests
             {
                 a.AddBackButton = true;
                 a.Views.Add("Shelf");
+            }), N<CollectArea>("Coin").With(a =>
+            {
+                a.CollectableItem = Regular("Coin");
+                a.AreaToSyncWith = "../../Room/Drawer";
             }))
         };
 
@@ -69,6 +73,11 @@ namespace lanraro.Tests
                 Node<ClickAreaBase>(Room + "Drawer").Views.Select(v => v.ToString()));
             Assert.Equal(new[] {Nd + "Main/LampOff"}, Node<ClickAreaBase>(Room + "Lamp").Views.Select(v => v.ToString()));
             Assert.Equal(0, Node<NumPadPuzzle>("Puzzles/Safe").PreConditions);
+
+            Slot(1).RemoveItem();
+            Tap("NavigationDirector/Main/Hall/Coin");
+            Assert.Equal("res://scenes/items/Coin.tscn", Slot(1).Item.Scene.ResourcePath);
+            Assert.Equal(new[] {Nd + "Main/DrawerEmpty"}, Node<ClickAreaBase>(Room + "Drawer").Views.Select(v => v.ToString()));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using Godot;
+using lanraro.scripts.autoload;
 using lanraro.scripts.logic.types.navigation;
 using lanraro.scripts.puzzle;
 using Xunit;
@@ -154,6 +155,12 @@ namespace lanraro.Tests
             TapTimes(Main + "Stone/Letter1", 10);
             Assert.True(stone.IsSolved);
             Assert.True(Opened);
+
+            var outside = N<StoneNumberPuzzle>("Stone", Row("Letter", 4)).With(p => p.CorrectSolution = new[] {1, 0, 0, 0});
+            Load(C.PlatformInfo.MainMenuPath);
+            Tree.CurrentScene.AddChild(outside);
+            Tap("Stone/Letter1");
+            Assert.True(outside.IsSolved);
         }
 
         [Fact]

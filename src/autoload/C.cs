@@ -95,6 +95,7 @@ namespace lanraro.scripts.autoload
             var file = new File();
             if (file.Open("res://gameconf.json", File.ModeFlags.Read) != Error.Ok) return;
             var dataAsDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(file.GetAsText());
+            file.Close();
             // The "BaseInfo" section chooses which store section, named by StoreName, fills
             // PlatformInfo.
             BaseInfo = JsonConvert.DeserializeObject<BaseInfo>(dataAsDictionary["BaseInfo"].ToString());

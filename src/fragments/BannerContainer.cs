@@ -20,8 +20,8 @@ namespace lanraro.scripts.fragments {
         }
 
         public void RequestAndLoadImage(XElement xml, string xmlImageUrlTag, string xmlStoreUrlTag) {
-            gameStoreUrl = xml.Element(xmlStoreUrlTag)?.FirstNode.ToString();
-            gameImageUrl = xml.Element(xmlImageUrlTag)?.FirstNode.ToString();
+            gameStoreUrl = xml.Element(xmlStoreUrlTag)?.Value;
+            gameImageUrl = xml.Element(xmlImageUrlTag)?.Value;
 
             CreateHttpRequest("request_completed", nameof(ImageRequestCompleted), gameImageUrl);
         }

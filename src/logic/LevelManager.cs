@@ -78,6 +78,7 @@ namespace lanraro.scripts.logic
         {
             if (what != MainLoop.NotificationWmQuitRequest) return;
             SaveGame();
+            GetTree().Quit();
         }
 
         public void DeleteLevelSavedGame()

@@ -67,7 +67,7 @@ namespace lanraro.scripts.puzzle
             // PreConditions must be 0 before the puzzle can complete.
             if (IsSolved || PreConditions != 0) return;
             IsSolved = true;
-            NavigationDirector.ShowNextView(PuzzleArea);
+            NavigationDirector?.ShowNextView(PuzzleArea);
         }
 
         public override System.Collections.Generic.Dictionary<string, object> Save()

@@ -37,7 +37,7 @@ namespace lanraro.scripts.puzzle
 
         private void AddToSolution(TextureButton button, int nr)
         {
-            var activeSlot = NavigationDirector.InventoryDirector.ActiveSlot;
+            var activeSlot = NavigationDirector?.InventoryDirector.ActiveSlot;
             // Compares scene resource paths, so any instance of the same tool scene counts.
             var correctToolIsUsed = activeSlot?.Item?.Scene?.ResourcePath == UsableTool.ResourcePath;
             if (IsSolved || !correctToolIsUsed) return;

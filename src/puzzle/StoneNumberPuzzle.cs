@@ -66,7 +66,7 @@ namespace lanraro.scripts.puzzle
             if (IsSolved || PreConditions != 0) return;
 
             IsSolved = true;
-            NavigationDirector.ShowNextView(PuzzleArea);
+            NavigationDirector?.ShowNextView(PuzzleArea);
         }
 
         public override void Load(Dictionary<string, object> dictionary)

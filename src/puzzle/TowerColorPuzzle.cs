@@ -38,10 +38,9 @@ namespace lanraro.scripts.puzzle
 
                 var control = GetNode<Control>("Container/Button" + buttonNo);
                 var polygon = control.GetChild<Polygon2D>(0);
-                // At this point every position is 0, so this uses MainColors[0] directly rather
-                // than going through ColorsSequence. After a tap or a load, the colour comes from
-                // MainColors[ColorsSequence[position]].
-                polygon.Color = MainColors[CurrentColorPositions[index]];
+                // At this point every position is 0; as after a tap or a load, the colour comes
+                // from MainColors[ColorsSequence[position]].
+                polygon.Color = MainColors[ColorsSequence[CurrentColorPositions[index]]];
 
                 control.Connect("gui_input", this, "SwitchTowerState",
                     new Godot.Collections.Array { polygon, index });

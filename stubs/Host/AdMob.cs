@@ -43,6 +43,11 @@ namespace lanraro.Host
             Answer("_on_AdMob_rewarded_ad_closed");
         }
 
+        /// <summary>
+        /// A test's own call: the loaded rewarded ad expires, so showing it fails.
+        /// </summary>
+        public void ExpireRewarded() => _rewardedLoaded = false;
+
         private async void Answer(string method, params object[] args)
         {
             await ToSignal(Engine.GetMainLoop(), "idle_frame");

@@ -196,6 +196,10 @@ namespace lanraro.scripts.logic.adsfactory
         public override void _on_AdMob_rewarded_ad_failed_to_show(int errorCode)
         {
             GD.Print("_on_AdMob_rewarded_ad_failed_to_show", errorCode);
+            // As when the ad closes: a new ad is asked for and the walkthrough link opens.
+            RewardedAdLoaded = false;
+            LoadRewarded();
+            OpenWalkthrough();
         }
 
         public override void OpenWalkthrough()

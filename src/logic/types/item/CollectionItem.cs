@@ -16,6 +16,7 @@ namespace lanraro.scripts.logic.types.item
     public override Node Graphics { get; set; }
     public bool IsItemUnited { get; set; }
     public bool IsCollected { get; set; }
+    private bool _isSaving;
 
     public override IUsageStrategy UsageStrategy { get; set; } = new CollectionUsageStrategy();
 
@@ -23,8 +24,14 @@ namespace lanraro.scripts.logic.types.item
     {
       Godot.Collections.Array<Dictionary<string, object>> friendItems = new Godot.Collections.Array<Dictionary<string, object>>();
       // Each friend is saved in turn through the same method, so a friend's own friend list is
-      // saved too.
-      FriendItems.ForEach(f => friendItems.Add(f.Save()));
+      // saved too. An item met again while its own save runs (a friend that lists it back) is
+      // saved with no friends, so the save ends.
+      if (!_isSaving)
+      {
+        _isSaving = true;
+        FriendItems.ForEach(f => friendItems.Add(f.Save()));
+        _isSaving = false;
+      }
       
       return new Dictionary<string, object>()
       {

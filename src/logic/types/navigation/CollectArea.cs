@@ -35,10 +35,9 @@ namespace lanraro.scripts.logic.types.navigation
     {
       if (AreaToSyncWith.IsEmpty()) return;
       var otherArea = GetNode<ClickAreaBase>(AreaToSyncWith);
-      // Views here is still dereferenced by the index, so an empty list throws before the null
-      // check below is reached.
-      var lastToKeep = otherArea.Views?[otherArea.Views.Count - 1].ToString();
-      var firstToKeep = Views?[0].ToString();
+      // An empty list has no view to keep.
+      var lastToKeep = otherArea.Views?.LastOrDefault()?.ToString();
+      var firstToKeep = Views?.FirstOrDefault()?.ToString();
       if (otherArea.Views != null)
         otherArea.Views = otherArea.Views.FindAll(p => p.ToString() == lastToKeep || p.ToString() == firstToKeep);
     }
