@@ -34,7 +34,7 @@ namespace lanraro.scripts.fragments {
             }
         }
 
-        public void ImageRequestCompleted(int b, int responseCode, string[] __, byte[] body) {
+        public void ImageRequestCompleted(int result, int responseCode, string[] headers, byte[] body) {
             httpRequest.Disconnect("request_completed", this, nameof(ImageRequestCompleted));
             if (responseCode != 200) {
                 return;

@@ -33,7 +33,7 @@ namespace lanraro.scripts.scenes
 
 		private void LoadMainMenu() => GetNode<Preloader>("/root/Preloader").LoadScene(C.PlatformInfo.MainMenuPath);
 
-		public void XmlRequestCompleted(int _0, int responseCode, string[] _2, byte[] body)
+		public void XmlRequestCompleted(int result, int responseCode, string[] headers, byte[] body)
 		{
 			// Only a 200 response is used; other codes return without showing banners.
 			if (responseCode != 200) return;
@@ -42,7 +42,7 @@ namespace lanraro.scripts.scenes
 			httpRequest.Disconnect("request_completed", this, "XmlRequestCompleted");
 
 			// The body is decoded as UTF-8, and malformed XML throws here.
-			var xml = (XElement) XElement.Parse(Encoding.UTF8.GetString(body));
+			var xml = XElement.Parse(Encoding.UTF8.GetString(body));
 
 			banner1Container.RequestAndLoadImage(xml, C.BaseInfo.XmlImg1, C.PlatformInfo.XmlLink1);
 			banner2Container.RequestAndLoadImage(xml, C.BaseInfo.XmlImg2, C.PlatformInfo.XmlLink2);

@@ -31,7 +31,7 @@ namespace lanraro.scripts.scenes
 			httpRequest.Disconnect(signalName, this, methodName);
 		}
 
-		public void XmlRequestCompleted(int _0, int responseCode, string[] _2, byte[] body)
+		public void XmlRequestCompleted(int result, int responseCode, string[] headers, byte[] body)
 		{
 			// Non-200 responses are ignored and leave the banner unloaded.
 			if (responseCode != 200)
@@ -40,7 +40,7 @@ namespace lanraro.scripts.scenes
 			// Disconnecting here means a successful feed is processed once.
 			httpRequest.Disconnect("request_completed", this, "XmlRequestCompleted");
 
-			var xml = (XElement) XElement.Parse(Encoding.UTF8.GetString(body));
+			var xml = XElement.Parse(Encoding.UTF8.GetString(body));
 
 			bannerContainer.RequestAndLoadImage(xml, C.BaseInfo.XmlFeatImg, C.PlatformInfo.XmlFeatLink);
 		}
