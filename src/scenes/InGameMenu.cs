@@ -81,14 +81,14 @@ namespace lanraro.scripts.scenes
 
 		private static void SetInitialPressedState(string key, Button button)
 		{
-			object valueIsMuted = Disk.Retrieve("AudioSection", key);
-			button.Pressed = !Convert.ToBoolean(valueIsMuted);
+			object setting = Disk.Retrieve("AudioSection", key);
+			button.Pressed = !Convert.ToBoolean(setting);
 		}
 
 		// This method does not reference ButtonWithSound as parameter
 		// because it breaks when Export on HTML5
 		// error: ‘using’ with type 'fragments.ButtonWithSound' used but not declared
-		private void ButtonToggledOptions(bool _0, string key, AudioPlayer audioPlayer)
+		private void ButtonToggledOptions(bool buttonPressed, string key, AudioPlayer audioPlayer)
 		{
 			// The toggle argument is ignored and the stored flag is flipped instead. A missing key
 			// makes this cast throw.

@@ -103,10 +103,10 @@ namespace lanraro.scripts.scenes
         }
 
         /// <summary>
-        /// Flips the stored flag rather than using b, so disk and mute state stay in step with each
-        /// other; the old value is passed to MuteBus.
+        /// Flips the stored flag rather than using buttonPressed, so disk and mute state stay in step
+        /// with each other; the old value is passed to MuteBus.
         /// </summary>
-        private void ButtonToggled(bool b, string key, AudioPlayer audioPlayer)
+        private void ButtonToggled(bool buttonPressed, string key, AudioPlayer audioPlayer)
         {
             var setting = (bool)Disk.Retrieve("AudioSection", key);
             Disk.Save("AudioSection", key, !setting);
