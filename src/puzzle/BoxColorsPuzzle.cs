@@ -85,9 +85,9 @@ namespace lanraro.scripts.puzzle
             for (var i = 0; i < ButtonCount; i++)
             {
                 var nr = (i + 1).ToString();
-                var boxes = GetNodeOrNull<Polygon2D>(ButtonName + nr + "Button/" + ButtonName + nr);
+                var box = GetNodeOrNull<Polygon2D>(ButtonName + nr + "Button/" + ButtonName + nr);
                 // Saved indices must still fit Colors, or the lookup fails on load.
-                boxes.Color = Colors[CurrentSolution[i]];
+                box.Color = Colors[CurrentSolution[i]];
             }
         }
     }

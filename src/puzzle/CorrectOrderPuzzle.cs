@@ -61,9 +61,9 @@ namespace lanraro.scripts.puzzle
                     _currentSolution.Clear();
                     for (var i = 0; i < 4; i++)
                     {
-                        var i1 = (i + 1).ToString();
-                        var box = GetNodeOrNull<TextureButton>("Hole" + i1);
-                        box.GetChild<Sprite>(0).Visible = false;
+                        var holeNr = (i + 1).ToString();
+                        var hole = GetNodeOrNull<TextureButton>("Hole" + holeNr);
+                        hole.GetChild<Sprite>(0).Visible = false;
                     }
                 }
             }

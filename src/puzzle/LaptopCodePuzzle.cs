@@ -48,22 +48,22 @@ namespace lanraro.scripts.puzzle
             }
         }
 
-        private void SwitchLetter(InputEvent e, int posInLetters, Button b)
+        private void SwitchLetter(InputEvent e, int posInLetters, Button letter)
         {
             if (C.IsScreenTouched(e) && !IsSolved)
             {
                 GetNode<SoundPlayer>("/root/SoundPlayer").SetAndPlay(_inputSound);
-                var indexOfCurrentSymbol = _lettersToSwitch.IndexOf(b.Text, System.StringComparison.Ordinal);
+                var indexOfCurrentSymbol = _lettersToSwitch.IndexOf(letter.Text, System.StringComparison.Ordinal);
                 // The pre-increment changes both variables, so the bound test uses the next index;
                 // e.g. "ABC" at "B" moves to "C".
                 var indexOfNextSymbol = ++indexOfCurrentSymbol;
                 if (indexOfCurrentSymbol < _lettersToSwitch.Length)
-                    b.Text = _lettersToSwitch[indexOfNextSymbol].ToString();
+                    letter.Text = _lettersToSwitch[indexOfNextSymbol].ToString();
                 else
-                    b.Text = _lettersToSwitch[0].ToString();
+                    letter.Text = _lettersToSwitch[0].ToString();
                 StringBuilder sb = new StringBuilder(_enteredSolution);
                 // Writes the letter into the entered code at this button's position.
-                sb[posInLetters] = char.Parse(b.Text);
+                sb[posInLetters] = char.Parse(letter.Text);
                 _enteredSolution = sb.ToString();
                 if (IsSolutionCorrect()) SolvedAction();
             }

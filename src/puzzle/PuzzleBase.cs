@@ -48,10 +48,10 @@ namespace lanraro.scripts.puzzle
         /// <summary>
         /// Binds the area that opened the puzzle, which SolvedAction later passes on.
         /// </summary>
-        public void Reveal(PuzzleArea puzzle)
+        public void Reveal(PuzzleArea puzzleArea)
         {
             GetNode<SoundPlayer>("/root/SoundPlayer").SetAndPlay(_openSound);
-            PuzzleArea = puzzle;
+            PuzzleArea = puzzleArea;
             Visible = true;
         }
 

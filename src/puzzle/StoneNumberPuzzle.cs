@@ -11,9 +11,9 @@ namespace lanraro.scripts.puzzle
     /// </summary>
     public class StoneNumberPuzzle : LocalPuzzleBase
     {
-        [Export] public int[] CorrectSolution { get; set; } = new int[4];
+        [Export] public int[] CorrectSolution { get; set; } = new int[SwitchCount];
         [Export] private readonly AudioStreamSample inputSound = new AudioStreamSample();
-        private int[] CurrentSolution { get; set; } = new int[4];
+        private int[] CurrentSolution { get; set; } = new int[SwitchCount];
         private const int SwitchCount = 4;
 
         public override void _Ready()
