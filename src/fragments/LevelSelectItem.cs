@@ -32,7 +32,7 @@ namespace lanraro.scripts.fragments
             itemLevelNr.Text = levelNr.ToString();
             var formattedLevelNr = levelNr.ToString();
             itemImage.Texture = GD.Load<Texture>(GetItemImagePath(formattedLevelNr));
-            var scanePath = SceneBasePath.Insert(SceneBasePath.Length, formattedLevelNr + "/Level" + formattedLevelNr + ".tscn");
+            var scenePath = SceneBasePath.Insert(SceneBasePath.Length, formattedLevelNr + "/Level" + formattedLevelNr + ".tscn");
 
             // Silver lock marks a normal locked level, gold lock a level locked behind a bonus
             // purchase.
@@ -59,7 +59,7 @@ namespace lanraro.scripts.fragments
             // The parent receives the scene path and the 0-based index (levelNr - 1), so level 1
             // maps to index 0.
             itemTouchArea.Connect("gui_input", parent, "LevelButtonGuiInput",
-                new Godot.Collections.Array {scanePath, levelNr - 1});
+                new Godot.Collections.Array {scenePath, levelNr - 1});
         }
 
         private static string GetItemImagePath(string levelNr)

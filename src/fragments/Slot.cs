@@ -128,15 +128,15 @@ namespace lanraro.scripts.fragments
             if (!dictionary.ContainsKey("Item")) return;
             // Item data comes back as JSON text, so it is parsed a second time into its own
             // dictionary.
-            var dictionaryAsDictionary =
+            var itemData =
                 JsonConvert.DeserializeObject<Dictionary<string, object>>(dictionary["Item"].ToString());
-            var itemType = dictionaryAsDictionary["Type"] as string;
+            var itemType = itemData["Type"] as string;
             // The item class is recreated from its stored type name; an unknown or missing name
             // leaves Item null and the slot empty.
             Item = Activator.CreateInstance(Type.GetType(itemType ?? "int") ?? typeof(int)) as ItemBase;
             if (Item != null)
             {
-                Item.Load(dictionaryAsDictionary);
+                Item.Load(itemData);
                 Item.Graphics = Item.Scene.Instance();
                 AddChild(Item.Graphics);
                 Disabled = false;

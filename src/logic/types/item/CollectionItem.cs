@@ -55,9 +55,9 @@ namespace lanraro.scripts.logic.types.item
       FriendItems = new List<CollectionItem>();
       foreach (Dictionary<string, object> p in friendItemData)
       {
-        CollectionItem itemPair = new CollectionItem();
-        itemPair.Load(p);
-        FriendItems.Add(itemPair);
+        CollectionItem friendItem = new CollectionItem();
+        friendItem.Load(p);
+        FriendItems.Add(friendItem);
       }
     }
   }

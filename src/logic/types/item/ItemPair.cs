@@ -23,12 +23,12 @@ namespace lanraro.scripts.logic.types.item
     public void Load(Dictionary<string, object> dictionary)
     {
       ConnectTo = (PackedScene)ResourceLoader.Load(dictionary["ConnectTo"] as string);
-      Dictionary<string, object> p = JsonConvert.DeserializeObject<Dictionary<string, object>>(dictionary["ResultItem"].ToString());
-      var typeString = p["Type"] as string;
+      Dictionary<string, object> resultItemData = JsonConvert.DeserializeObject<Dictionary<string, object>>(dictionary["ResultItem"].ToString());
+      var typeString = resultItemData["Type"] as string;
       // The saved "Type" name chooses the concrete item class; an unknown name creates an int, the
       // as-cast makes it null, and loading is skipped.
       ResultItem = Activator.CreateInstance(Type.GetType(typeString ?? "int") ?? typeof(int)) as ItemBase;
-      ResultItem?.Load(p);
+      ResultItem?.Load(resultItemData);
     }
   }
 }
