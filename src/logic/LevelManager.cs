@@ -67,10 +67,10 @@ namespace lanraro.scripts.logic
         }
 
 
-        private static void UpdateAvailableLevels(int currentLevelNr)
+        private static void UpdateAvailableLevels(int levelIndex)
         {
             var levels = C.GetAvailableLevels();
-            levels[currentLevelNr] = Level.Unlocked;
+            levels[levelIndex] = Level.Unlocked;
             Disk.Save("GameSection", "LevelsStatesKey", levels);
         }
 

@@ -41,12 +41,12 @@ namespace lanraro.scripts.scenes
             
             
             var directory = new Directory();
-            var unlockedLevels = C.GetAvailableLevels();
+            var levelsStates = C.GetAvailableLevels();
             // Shows NEW_GAME when level index 1 is locked and no saga1 save exists, or when index
             // 14 is unlocked but neither saga15 nor saga1 exists; otherwise RESUME. A null level
             // list makes both tests false, giving RESUME.
-            if (unlockedLevels?[1] == Level.Locked && !directory.FileExists("user://saga1")
-                || unlockedLevels?[14] == Level.Unlocked && !directory.FileExists("user://saga15") && !directory.FileExists("user://saga1"))
+            if (levelsStates?[1] == Level.Locked && !directory.FileExists("user://saga1")
+                || levelsStates?[14] == Level.Unlocked && !directory.FileExists("user://saga15") && !directory.FileExists("user://saga1"))
                 resumeButton.Text = "NEW_GAME";
             else
                 resumeButton.Text = "RESUME";
@@ -82,10 +82,10 @@ namespace lanraro.scripts.scenes
         public string GetLastUnlockedLevelPath()
         {
             var directory = new Directory();
-            var unlockedLevels = C.GetAvailableLevels();
+            var levelsStates = C.GetAvailableLevels();
             // FindLastIndex is zero-based, so +1 gives the level number; e.g. last Unlocked at
             // index 3 loads level 4. With no Unlocked entry, -1 + 1 gives 0.
-            int levelToLoad = unlockedLevels?.ToList().FindLastIndex(level => level == Level.Unlocked) + 1 ?? 1;
+            int levelToLoad = levelsStates?.ToList().FindLastIndex(level => level == Level.Unlocked) + 1 ?? 1;
             // Level 15 without a saga15 save falls back to level 1.
             if (levelToLoad == 15 && !directory.FileExists("user://saga15")) levelToLoad = 1;
             return C.GetScenePath(levelToLoad);

@@ -67,7 +67,7 @@ namespace lanraro.scripts.autoload.preloader
             // Joins the worker before reusing the thread object for the next load.
             thread.WaitToFinish();
             progress.Hide();
-            var s = (resource as PackedScene)?.Instance();
+            var scene = (resource as PackedScene)?.Instance();
 
             // Read before the free, because the scene name is unreachable afterwards.
             var skipReleasingMem = GetTree().CurrentScene.Name == "EntryPoint";
@@ -77,10 +77,10 @@ namespace lanraro.scripts.autoload.preloader
             
             GetTree().CurrentScene = null;
 
-            GetTree().Root.AddChild(s);
-            GetTree().CurrentScene = s;
+            GetTree().Root.AddChild(scene);
+            GetTree().CurrentScene = scene;
 
-            switch (s)
+            switch (scene)
             {
                 case LevelManager levelManager:
                     // The new level restores its own save once it is in the tree.
