@@ -53,11 +53,9 @@ namespace lanraro.scripts.puzzle
             if (C.IsScreenTouched(e) && !IsSolved)
             {
                 GetNode<SoundPlayer>("/root/SoundPlayer").SetAndPlay(_inputSound);
-                var indexOfCurrentSymbol = _lettersToSwitch.IndexOf(letter.Text, System.StringComparison.Ordinal);
-                // The pre-increment changes both variables, so the bound test uses the next index;
-                // e.g. "ABC" at "B" moves to "C".
-                var indexOfNextSymbol = ++indexOfCurrentSymbol;
-                if (indexOfCurrentSymbol < _lettersToSwitch.Length)
+                // The next letter, or the first after the last; e.g. "ABC" at "B" moves to "C".
+                var indexOfNextSymbol = _lettersToSwitch.IndexOf(letter.Text, System.StringComparison.Ordinal) + 1;
+                if (indexOfNextSymbol < _lettersToSwitch.Length)
                     letter.Text = _lettersToSwitch[indexOfNextSymbol].ToString();
                 else
                     letter.Text = _lettersToSwitch[0].ToString();
